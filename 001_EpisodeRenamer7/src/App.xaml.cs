@@ -1,0 +1,6 @@
+using System.Windows;
+
+namespace EpisodeRenamer7 {
+  public partial class App : Application {
+  }
+}
