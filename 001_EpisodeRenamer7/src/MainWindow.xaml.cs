@@ -16,7 +16,8 @@ using System.Windows.Input;
 using TVAPI.Models;
 using Newtonsoft.Json;
 using EpisodeRenamer7.Properties;
-using TVAPI.API;
+using static TVAPI.API;
+using TVAPI.Utilities;
 using DragEventArgs = System.Windows.DragEventArgs;
 using ComboBox = System.Windows.Controls.ComboBox;
 using DataGrid = System.Windows.Controls.DataGrid;
@@ -72,6 +73,7 @@ namespace EpisodeRenamer7
 			vm?.RefreshMediaExtensions();
 			IncludeYear.IsChecked = MediaInfo.IncludeYearCheck;
 			DataGridDragAndDrop.SetDragEnabled(MediaViewer);
+			this.DataContext = this;
 		}
 
 		#endregion
@@ -322,7 +324,7 @@ namespace EpisodeRenamer7
 					Settings.Default.IncludeYearCheck = (bool)value;
 					break;
 
-				case "OtherRemovalPattern":
+				case nameof(MediaInfo.OtherRemovalsPattern):
 					MediaFiles.ToList().ForEach(x => x.ReloadMediaInfo());
 					Settings.Default.OtherRemovalPattern = (string)value;
 					break;

@@ -32,6 +32,7 @@ namespace EpisodeRenamer7
 		{
 			this.InitializeComponent();
 			this.TVSeriesSummary = new SeriesSearchVM();
+			this.DataContext = this.TVSeriesSummary;
 			// Window styles need the native handle, which exists once SourceInitialized fires.
 			this.SourceInitialized += (x, y) => this.HideMinimizeAndMaximizeButtons();
 		}

@@ -209,9 +209,9 @@ namespace TVAPI
         {
             /// <summary>
             /// One shared client serves every TVMaze call. The service needs no sign-in, so nothing
-            /// is ever added to its headers.
+            /// is ever added to its headers. TVMAZE_URL, where it is set, gives the service's address.
             /// </summary>
-            private static HttpClient client = new HttpClient {BaseAddress = new Uri("http://api.tvmaze.com")};
+            private static HttpClient client = new HttpClient {BaseAddress = new Uri(Environment.GetEnvironmentVariable("TVMAZE_URL") ?? "http://api.tvmaze.com")};
 
             /// <summary>
             /// singlesearch returns at most one best match for the query. When nothing matches the
@@ -290,9 +290,9 @@ namespace TVAPI
             /// <summary>
             /// The individual instance of the HTTP client that will be used for any API calls. These need
             /// to be kept static and localized in this instance to ensure that authentication is kept only called once
-            /// as that is the totally acceptable use of The TVDB API.
+            /// as that is the totally acceptable use of The TVDB API. TVDB_URL, where it is set, gives the service's address.
             /// </summary>
-            private static HttpClient client = new HttpClient {BaseAddress = new Uri("https://api.thetvdb.com")};
+            private static HttpClient client = new HttpClient {BaseAddress = new Uri(Environment.GetEnvironmentVariable("TVDB_URL") ?? "https://api.thetvdb.com")};
 
             /// <summary>
             /// The default authentication information to use when signing into the API.
@@ -485,7 +485,11 @@ namespace TVAPI
             /// <summary>
             /// A fallback for records whose origin is not one of the two services.
             /// </summary>
-            Unknown
+            Unknown,
+            /// <summary>
+            /// Stands for every source; the program leaves it out of the sources it lists.
+            /// </summary>
+            all
         }
     }
 }
