@@ -27,6 +27,8 @@ namespace TVAPI.Tests
             var movie = new MediaInfo("Some.Movie.2019.1080p.mkv");
             Assert.Equal(MediaInfo.Type.Movie, movie.MediaType);
             Assert.Equal("Some Movie", movie.FullTitle);
+            // A media extension inside a word stays: "avi" in "Gravity".
+            Assert.Equal("Gravity", new MediaInfo("Gravity.2013.mkv").Title);
 
             MediaInfo.IncludeYearCheck = false;
             try
@@ -72,8 +74,10 @@ namespace TVAPI.Tests
                 File.WriteAllText(first, "");
                 File.WriteAllText(second, "");
 
-                Assert.True(new MediaInfo(first).RenameFile());
+                var renamed = new MediaInfo(first);
+                Assert.True(renamed.RenameFile());
                 Assert.True(File.Exists(Path.Combine(folder, "Show Name S02E05 - Not Found.mkv")));
+                Assert.Equal(Path.Combine(folder, "Show Name S02E05 - Not Found.mkv"), renamed.File.FullName);
                 Assert.False(File.Exists(first));
 
                 Assert.False(new MediaInfo(second).RenameFile());

@@ -21,6 +21,8 @@ namespace TVAPI.Tests
             Assert.Equal(5, series.Episodes.Count);
             Assert.Equal(new[] { 1, 2 }, series.Seasons.Select(season => season.Season));
             Assert.Equal(3, series[1].Count);
+            Assert.Equal(0, series.SeasonEpisodeTotal(3));
+            Assert.Equal("8.1", ((TVMazeSeriesInfo)series).Rating);
             Assert.Equal(1, added);
             Assert.Same(series, Assert.Single(vm.TVSeries));
 
@@ -39,6 +41,7 @@ namespace TVAPI.Tests
             Assert.Equal(70101, series.SeriesID);
             Assert.Equal(new[] { "First Light", "The Storm", "Supply Boat", "New Lens", "Last Watch" }, series.Episodes.Select(episode => episode.Name));
             Assert.Equal("Last Watch", series[2, 2].Name);
+            Assert.Equal("", ((TVDBSeriesInfo)series).Genre);
         }
 
         [Fact]
@@ -62,6 +65,9 @@ namespace TVAPI.Tests
             var again = await vm.GetTVMazeSeriesInfo("northern line");
 
             Assert.Same(again, Assert.Single(vm.TVSeries));
+            // Unrated and with no IMDb id: both values come back as JSON nulls.
+            Assert.Equal("", ((TVMazeSeriesInfo)again).Rating);
+            Assert.Null(((TVMazeSeriesInfo)again).IMDbID);
         }
     }
 }

@@ -126,9 +126,9 @@ namespace EpisodeRenamer7
 			T temp = collection[datagrid.DropTag().PrevRowIndex];
 			collection.RemoveAt(datagrid.DropTag().PrevRowIndex);
 
-			// Items.Count is read after RemoveAt, so the last index appends rather than inserting
-			// before the final item.
-			if (index != datagrid.Items.Count - 1)
+			// Items.Count is read after RemoveAt, so it equals the last row's index before the move:
+			// a drop on the last row appends, a drop on any other row inserts at that row.
+			if (index != datagrid.Items.Count)
 				collection.Insert(index, temp);
 			else
 				collection.Add(temp);

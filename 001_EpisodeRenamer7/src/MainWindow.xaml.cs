@@ -343,7 +343,7 @@ namespace EpisodeRenamer7
 			// The new group id is one above the highest existing id, or 0 if nothing is grouped.
 			// With groups 0 and 2, the next is 3. Ungrouping sets null.
 			int? grouping = isSettingGroup ?
-				datagrid.Items.Cast<MediaInfo>().Max(x => x.Group ?? -1) + 1 :
+				(datagrid.Items.Cast<MediaInfo>().Max(x => x.Group) ?? -1) + 1 :
 				(int?)null;
 
 			datagrid.SelectedItems

@@ -16,7 +16,8 @@ string Normalize(string? text) => Regex.Replace(Regex.Replace((text ?? "").ToLow
 List<Show> Matching(string? query) => shows.Where(show => Normalize(show.Name).Contains(Normalize(query))).ToList();
 
 // TVMaze: no sign-in.
-object TVMazeShow(Show show) => new { id = show.TVMazeId, name = show.Name, summary = show.Summary, premiered = show.FirstAired, status = show.Status };
+object TVMazeShow(Show show) => new { id = show.TVMazeId, name = show.Name, summary = show.Summary, premiered = show.FirstAired, status = show.Status,
+    rating = new { average = show.Rating }, externals = new { imdb = show.Imdb } };
 
 app.MapGet("/singlesearch/shows", (string? q) =>
 {
@@ -81,6 +82,6 @@ tvdb.MapGet("/series/{id:int}/episodes", (int id, int? page) =>
 app.Run();
 
 record ShowData(List<Show> Shows);
-record Show(int TVMazeId, int TVDBId, string Name, string Summary, string FirstAired, string Status, List<Episode> Episodes);
+record Show(int TVMazeId, int TVDBId, string Name, string Summary, string FirstAired, string Status, List<Episode> Episodes, double? Rating, string? Imdb);
 record Episode(int Season, int Number, string Name, string Summary, string AirDate);
 record Login(string? ApiKey, string? Username, string? UserKey);

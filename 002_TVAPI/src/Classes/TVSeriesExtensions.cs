@@ -13,7 +13,7 @@ namespace TVAPI.Classes
             => series.Episodes.Select(x => x.EpisodeSeason).Distinct().OrderBy(x => x).Select(x => new SeasonInfo(x)).ToList();
 
         public static int GetSeasonEpisodeTotal(this ITVSeriesInfo<ITVSeriesEpisode> series, int season)
-            => series.GetSeasonEpisodes(season).Max(x => x.EpisodeNumber);
+            => series.GetSeasonEpisodes(season)?.Max(x => x.EpisodeNumber) ?? 0;
 
         public static List<ITVSeriesEpisode> GetSeasonEpisodes(this ITVSeriesInfo<ITVSeriesEpisode> series, int season)
             => series?.Episodes.GroupBy(x => x.EpisodeSeason).FirstOrDefault(x => x.Key == season)?.OrderBy(x => x.EpisodeNumber).ToList();

@@ -62,14 +62,21 @@ namespace TVAPI.Models
         /// <summary>
         /// Rebuilt on every access, so changed settings apply on the next load or reload. Stripping
         /// years and resolutions first keeps "2019" or "1080p" from being read as a season and
-        /// episode.
+        /// episode. The built-in removals are not cut out of longer words (see WholeWords).
         /// </summary>
         private static Regex RemovalsPattern => new Regex((IncludeYearCheck ?
                 string.Join("|",
-                    new string[] { defaultRemovalPatterns, defaultYearPattern, MediaExtensionsPattern, OtherRemovalsPattern })
+                    new string[] { WholeWords(defaultRemovalPatterns), WholeWords(defaultYearPattern), WholeWords(MediaExtensionsPattern), OtherRemovalsPattern })
                 : string.Join("|",
-                    new string[] { defaultRemovalPatterns, MediaExtensionsPattern, OtherRemovalsPattern })
+                    new string[] { WholeWords(defaultRemovalPatterns), WholeWords(MediaExtensionsPattern), OtherRemovalsPattern })
             ).Trim('|'), RegexOptions.IgnoreCase);
+
+        /// <summary>
+        /// A match that begins or ends with a letter or digit may not have another letter or digit
+        /// beside that end, so "avi" stays in "Gravity" and "Atmos" in "Atmosphere"; matches that
+        /// begin and end with separators or symbols are unaffected.
+        /// </summary>
+        private static string WholeWords(string pattern) => $@"(?:(?<![a-z\d])|(?![a-z\d]))(?:{pattern})(?:(?![a-z\d])|(?<![a-z\d]))";
 
         public enum Type
         {
@@ -323,7 +330,7 @@ namespace TVAPI.Models
                 var regexSearch = new Regex("[" + Regex.Escape(new string(Path.GetInvalidFileNameChars())) + "]", RegexOptions.IgnoreCase);
                 var filename = $"{regexSearch.Replace(FullTitle, "")}.{File.Extension.TrimStart('.')}";
 
-                System.IO.File.Move(File.FullName, Path.Combine(File.DirectoryName, filename));
+                File.MoveTo(Path.Combine(File.DirectoryName, filename));
                 return true;
             }
             catch (Exception)

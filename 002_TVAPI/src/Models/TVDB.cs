@@ -199,11 +199,10 @@ namespace TVAPI.Models
         /// The genres of the show.
         /// </summary>
         [JsonIgnore]
-        public string Genre => string.Join(", ", genres);
+        public string Genre => string.Join(", ", genres ?? new string[0]);
         /// <summary>
-        /// genres stays null until the JSON carries "genre", and string.Join throws on a null
-        /// array, so reading Genre on a record that has no genre list fails. A record with an empty
-        /// list gives an empty string.
+        /// genres stays null until the JSON carries "genre"; a record with no genre list, like one
+        /// with an empty list, gives an empty string.
         /// </summary>
         private string[] genres;
         /// <summary>

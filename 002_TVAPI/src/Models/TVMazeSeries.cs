@@ -34,7 +34,7 @@ namespace TVAPI.Models
 
         private Dictionary<string, object> externals;
         private Dictionary<string, object> networkSub;
-        private static Dictionary<string, object> ratings;
+        private Dictionary<string, object> ratings;
 
         #region Base
 
@@ -44,12 +44,12 @@ namespace TVAPI.Models
 
         [JsonProperty("id")] public int SeriesID { get; set; }
         /// <summary>
-        /// Null when the "externals" object was not deserialized or has no "imdb" key.
+        /// Null when the "externals" object was not deserialized or its "imdb" key is missing or null.
         /// </summary>
-        [JsonIgnore] public string IMDbID => externals?.ContainsKey("imdb") == true ? externals["imdb"].ToString() : null;
+        [JsonIgnore] public string IMDbID => externals?.ContainsKey("imdb") == true ? externals["imdb"]?.ToString() : null;
         [JsonProperty("name")] public string Name { get; set; }
         [JsonProperty("summary")] public string Overview { get; set; }
-        [JsonIgnore] public string Rating => !ratings.ContainsKey("average") ? "" : ratings["average"].ToString();
+        [JsonIgnore] public string Rating => ratings?.ContainsKey("average") != true ? "" : ratings["average"]?.ToString() ?? "";
         [JsonProperty("premiered")] public string FirstAired { get; set; }
         /// <summary>
         /// Null when there is no "network" object or it has no "name" key.
@@ -62,7 +62,7 @@ namespace TVAPI.Models
         /// </summary>
         [JsonProperty("externals")] public Dictionary<string, object> Externals { set => externals = value; }
         [JsonProperty("network")] public Dictionary<string, object> NetworkSub { set => networkSub = value; }
-        [JsonProperty("rating")] private static Dictionary<string, object> Ratings { set => ratings = value; }
+        [JsonProperty("rating")] private Dictionary<string, object> Ratings { set => ratings = value; }
 
         #endregion
 
