@@ -45,6 +45,19 @@ namespace TVAPI.Tests
         }
 
         [Fact]
+        public async Task SeriesWithoutItsEpisodeListNamesTheEpisodeNotFound()
+        {
+            // Fetched without episodes, FullEpisodes stays null, as when the episode request fails.
+            var series = await API.TVMaze.GetSeriesInfo(101);
+
+            var info = new MediaInfo("The.Lighthouse.Keepers.S01E02.720p.mkv") { SeriesMatch = series };
+            info.ReloadMediaInfo();
+
+            Assert.Empty(series.Seasons);
+            Assert.Equal("The Lighthouse Keepers S01E02 - Not Found", info.FullTitle);
+        }
+
+        [Fact]
         public async Task UnknownTermGivesNullAndAddsNothing()
         {
             var added = 0;

@@ -248,10 +248,10 @@ namespace TVAPI.Models
         public List<TVDBSeriesEpisode> FullEpisodes { get; set; }
 
         /// <summary>
-        /// The full list of episodes for the TV show.
+        /// The full list of episodes for the TV show, empty while FullEpisodes is null.
         /// </summary>
         [JsonIgnore]
-        public List<ITVSeriesEpisode> Episodes => FullEpisodes.Cast<ITVSeriesEpisode>().ToList();
+        public List<ITVSeriesEpisode> Episodes => FullEpisodes?.Cast<ITVSeriesEpisode>().ToList() ?? new List<ITVSeriesEpisode>();
 
         /// <summary>
         /// The search term, that is normally used by the parser, to try and find this series.

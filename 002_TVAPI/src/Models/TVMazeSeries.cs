@@ -69,8 +69,8 @@ namespace TVAPI.Models
         #region Additional
 
         /// <summary>
-        /// Ignored by Json.NET, so it stays null until it is assigned separately; Episodes and
-        /// every season lookup read from it.
+        /// Ignored by Json.NET, so it stays null until it is assigned separately, or when the
+        /// episode request fails; Episodes and every season lookup read it as no episodes then.
         /// </summary>
         [JsonIgnore] public List<TVMazeSeriesEpisode> FullEpisodes { get; set; }
 
@@ -87,7 +87,7 @@ namespace TVAPI.Models
         /// Builds a new list on every call, so adding to or removing from it leaves FullEpisodes
         /// unchanged.
         /// </summary>
-        public List<ITVSeriesEpisode> Episodes => FullEpisodes.Cast<ITVSeriesEpisode>().ToList();
+        public List<ITVSeriesEpisode> Episodes => FullEpisodes?.Cast<ITVSeriesEpisode>().ToList() ?? new List<ITVSeriesEpisode>();
         public string SearchTerm { get; set; }
         /// <summary>
         /// Gives null when the season or the episode number is not present.
