@@ -33,7 +33,7 @@ namespace EpisodeRenamer7 {
       }
     }
 
-    public string SeriesSummary => System.Text.RegularExpressions.Regex.Replace(((ITVBase)tvSeriesItem)?.Overview ?? "No Summary Available.", "<[^>]*>", "");
+    public string SeriesSummary => System.Text.RegularExpressions.Regex.Replace(tvSeriesItem?.Overview ?? "No Summary Available.", "<[^>]*>", "");
     private ITVSeriesInfo<ITVSeriesEpisode> tvSeriesItem;
   }
 }

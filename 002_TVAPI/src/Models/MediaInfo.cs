@@ -346,7 +346,7 @@ namespace TVAPI.Models
             var seriesMatches = Regex.Matches(filename, defaultSeriesPattern, RegexOptions.IgnoreCase);
             // When several season/episode matches remain, the middle one is used (Count / 2
             // rounded down), so three matches pick the second and two matches pick the second too.
-            var match = seriesMatches.Count > 0 ? seriesMatches[(int)Math.Floor((double)seriesMatches.Count / 2)] : null;
+            var match = seriesMatches.Count > 0 ? seriesMatches[seriesMatches.Count / 2] : null;
             if (match?.Success == true)
             {
                 // The type is set before Title because the Title setter formats the full title
