@@ -33,12 +33,10 @@ namespace EpisodeRenamer7
 		{
 			get
 			{
-				List<Source> list = Enum.GetValues(typeof(Source))
+				return Enum.GetValues(typeof(Source))
 					.Cast<Source>()
 					.Where(x => x != Source.all)
 					.ToList();
-
-				return list;
 			}
 		}
 
@@ -294,9 +292,9 @@ namespace EpisodeRenamer7
 
 		private void SetTVSeriesInfo(IGrouping<string, MediaInfo> searchGroup)
 		{
-			var Group = searchGroup.First();
+			var firstItem = searchGroup.First();
 			// The whole group has the same search term, so only its first item's type is checked.
-			if (Group.MediaType != MediaInfo.Type.Series)
+			if (firstItem.MediaType != MediaInfo.Type.Series)
 				return;
 
 			// Wait blocks this worker, so the parallel limit also caps how many requests run at
@@ -315,8 +313,8 @@ namespace EpisodeRenamer7
 		{
 			// propertyName must name a static property of MediaInfo, because GetValue is called
 			// with no instance.
-			var type = typeof(MediaInfo).GetProperty(propertyName);
-			var value = type.GetValue(null);
+			var property = typeof(MediaInfo).GetProperty(propertyName);
+			var value = property.GetValue(null);
 			switch (propertyName)
 			{
 				case nameof(MediaInfo.IncludeYearCheck):

@@ -327,8 +327,8 @@ namespace TVAPI.Models
             {
                 // Characters that are invalid in file names are removed; the original extension is
                 // kept.
-                var regexSearch = new Regex("[" + Regex.Escape(new string(Path.GetInvalidFileNameChars())) + "]", RegexOptions.IgnoreCase);
-                var filename = $"{regexSearch.Replace(FullTitle, "")}.{File.Extension.TrimStart('.')}";
+                var invalidCharacters = new Regex("[" + Regex.Escape(new string(Path.GetInvalidFileNameChars())) + "]", RegexOptions.IgnoreCase);
+                var filename = $"{invalidCharacters.Replace(FullTitle, "")}.{File.Extension.TrimStart('.')}";
 
                 File.MoveTo(Path.Combine(File.DirectoryName, filename));
                 return true;
