@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Web;
 using Newtonsoft.Json;
@@ -301,6 +302,11 @@ namespace TVAPI
                 new Models.TVDBAuthentication("YOUR_TVDB_API_KEY", "example_user", "YOUR_TVDB_USER_KEY");
 
             /// <summary>
+            /// Held around the authentication check and login, so the login runs once at a time.
+            /// </summary>
+            private static readonly SemaphoreSlim authLock = new SemaphoreSlim(1, 1);
+
+            /// <summary>
             /// Search the TVDB API for the provided show name and get only the first instance returned, if any.
             /// </summary>
             /// <param name="showName">The name of the show to search for.</param>
@@ -394,32 +400,40 @@ namespace TVAPI
             /// <returns></returns>
             private static async Task<bool> Authenticate(bool forceNewAuth = false)
             {
-                // check if we are already authenticated and not forcing a new authentication
-                if (IsAuthenticated && !forceNewAuth)
-                    return true;
-
-                // perform the authentication request
-                return await client.PostCall<Models.TVDBToken>("/login", authInfo).ContinueWith(task =>
+                // one caller at a time checks and logs in, so callers that come meanwhile wait and use its token
+                await authLock.WaitAsync();
+                try
                 {
-                    // get the result of the request
-                    var authStatus = task.Result;
-                    // A failed login leaves any existing Authorization header in place, so
-                    // IsAuthenticated may stay true with a stale token.
-                    if (authStatus == null)
-                        return false;
+                    // check if we are already authenticated and not forcing a new authentication
+                    if (IsAuthenticated && !forceNewAuth)
+                        return true;
 
-                    // set the HTTP client to use the new authentication header
-                    client.DefaultRequestHeaders.Remove("Authorization");
-                    // Remove comes before Add because DefaultRequestHeaders rejects a second
-                    // Authorization value. Every later request on this shared client carries the
-                    // token. Two callers authenticating at the same time can race on these two
-                    // lines.
-                    client.DefaultRequestHeaders.Add("Authorization", $"Bearer {authStatus.Token}");
+                    // perform the authentication request
+                    return await client.PostCall<Models.TVDBToken>("/login", authInfo).ContinueWith(task =>
+                    {
+                        // get the result of the request
+                        var authStatus = task.Result;
+                        // A failed login leaves any existing Authorization header in place, so
+                        // IsAuthenticated may stay true with a stale token.
+                        if (authStatus == null)
+                            return false;
 
-                    // A true result only means a token was stored. Whether the token is still
-                    // valid is found out later, when a call fails.
-                    return true;
-                });
+                        // set the HTTP client to use the new authentication header
+                        client.DefaultRequestHeaders.Remove("Authorization");
+                        // Remove comes before Add because DefaultRequestHeaders rejects a second
+                        // Authorization value. Every later request on this shared client carries the
+                        // token. authLock keeps other callers from logging in between these two lines.
+                        client.DefaultRequestHeaders.Add("Authorization", $"Bearer {authStatus.Token}");
+
+                        // A true result only means a token was stored. Whether the token is still
+                        // valid is found out later, when a call fails.
+                        return true;
+                    });
+                }
+                finally
+                {
+                    authLock.Release();
+                }
             }
         }
 
